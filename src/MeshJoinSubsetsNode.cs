@@ -37,8 +37,8 @@ namespace VVVV.Nodes
             FMeshOut.SliceCount = FInd.SliceCount;
             int tsize = 0;
 
-            foreach (ISpread<Vector3> S in FInd)
-                tsize += S.SliceCount;
+            foreach (ISpread<Vector3> group in FInd)
+                tsize += group.SliceCount;
 
             // The face count is the total number of triangles over all groups. The vertex count
             // follows the position count only.
