@@ -35,14 +35,14 @@ namespace VVVV.Nodes
 		protected override Mesh CreateMesh(Device device)
 		{
             FMeshOut.SliceCount = FInd.SliceCount;
-            int tsize = 0;
+            int faceCount = 0;
 
             foreach (ISpread<Vector3> group in FInd)
-                tsize += group.SliceCount;
+                faceCount += group.SliceCount;
 
             // The face count is the total number of triangles over all groups. The vertex count
             // follows the position count only.
-            Mesh mesh = new Mesh(device, tsize, FPos.SliceCount, MeshFlags.Managed, VertexFormat.Position | VertexFormat.Normal | VertexFormat.Texture1);
+            Mesh mesh = new Mesh(device, faceCount, FPos.SliceCount, MeshFlags.Managed, VertexFormat.Position | VertexFormat.Normal | VertexFormat.Texture1);
 
             DataStream stream = mesh.LockVertexBuffer(LockFlags.None);
             for (int i = 0; i < FPos.SliceCount; ++i)
