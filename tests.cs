@@ -1,6 +1,6 @@
 #:package xunit.v3@3.2.2
 #:project src/MeshJoinSubsets.csproj
-// One test a job, through PluginHost and the node as the host joins them, on one shared set of inputs.
+// Tests through PluginHost and the node as the host joins them, on one shared set of inputs.
 using System.Runtime.InteropServices;
 using SlimDX;
 using SlimDX.Direct3D9;
